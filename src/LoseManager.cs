@@ -1,8 +1,7 @@
 using DG.Tweening;
 using Framework.Gameplay;
-using TelraNor.EventSystem;
+using LanrarixGames.EventSystem;
 using UnityEngine;
-using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 

@@ -1,9 +1,8 @@
 using DG.Tweening;
 using Framework.Gameplay;
-using TelraNor.EventSystem;
+using LanrarixGames.EventSystem;
 using System;
 using UnityEngine;
-using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 

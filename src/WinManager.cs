@@ -1,6 +1,6 @@
 using DG.Tweening;
 using Framework.Gameplay;
-using TelraNor.EventSystem;
+using LanrarixGames.EventSystem;
 using System.Collections;
 using TMPro;
 using UnityEngine;

@@ -90,7 +90,7 @@ namespace Framework.Gameplay {
 
         public int NumMoves {
             get => _numMoves;
-            set => _numMoves = InitNumMoves;
+            set => _numMoves = value;
         }
 
         private int _numMoves;

@@ -56,7 +56,7 @@ namespace Framework.Gameplay
         private List<InputCommand> _undoList;
         private Stack<InputCommand> _redoQueue;
 
-        private IEnumerable<ControlCommand> _commands;
+        private IEnumerable<InputCommand> _commands;
 
         private bool IsDropping
         {
@@ -115,8 +115,8 @@ namespace Framework.Gameplay
             _moveLeft.onClick.AddListener(MoveLeft);
             _moveRight.onClick.AddListener(MoveRight);
 
-            _undo.onClick.AddListener(Redo);
-            _redo.onClick.AddListener(Undo);
+            _undo.onClick.AddListener(Undo);
+            _redo.onClick.AddListener(Redo);
             // Likewise, only _moveUpPick is tested for the four pick buttons.
             if (_moveUpPick != null)
             {
@@ -503,12 +503,12 @@ namespace Framework.Gameplay
         }
 
         /// <summary>
-        /// Clicks are blocked by turning off raycastTarget, not interactable. _undo runs Redo, so
-        /// its look follows the redo stack, and _redo follows the undo list.
+        /// Clicks are blocked by turning off raycastTarget, not interactable. _undo follows the undo
+        /// list and _redo follows the redo stack.
         /// </summary>
         private void DisplayUndoAndRedo()
         {
-            if (_redoQueue.Count > 0)
+            if (_undoList.Count > 0)
             {
                 _undo.GetComponent<Image>().sprite = _undoNormalSprite;
                 _undo.targetGraphic.raycastTarget = true;
@@ -519,7 +519,7 @@ namespace Framework.Gameplay
                 _undo.targetGraphic.raycastTarget = false;
             }
 
-            if (_undoList.Count > 0)
+            if (_redoQueue.Count > 0)
             {
                 _redo.GetComponent<Image>().sprite = _redoNormalSprite;
                 _redo.targetGraphic.raycastTarget = true;

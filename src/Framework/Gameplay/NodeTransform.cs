@@ -1,7 +1,7 @@
 namespace Framework.Gameplay
 {
     using DG.Tweening;
-    using TelraNor.EventSystem;
+    using LanrarixGames.EventSystem;
     using UnityEngine;
 
     /// <summary>

@@ -1,0 +1,31 @@
+using UnityEngine;
+
+// Plays the clips of Resources/Sounds by name through the scene's SoundManagerComponent;
+// without one it plays nothing.
+public static class SoundManager
+{
+    private static SoundManagerComponent _instance;
+
+    private static SoundManagerComponent Instance
+    {
+        get
+        {
+            if (_instance == null)
+                _instance = Object.FindObjectOfType<SoundManagerComponent>();
+            return _instance;
+        }
+    }
+
+    public static void PlaySound(string name) => Instance?.PlaySound(name);
+
+    // With stopMusic the music stops as the sound starts.
+    public static void PlaySoundWithDelay(string name, float delay, bool stopMusic) => Instance?.PlaySoundWithDelay(name, delay, stopMusic);
+
+    public static void PlayMusic(string name) => Instance?.PlayMusic(name);
+
+    public static void StopMusic() => Instance?.StopMusic();
+
+    public static float GetSoundVolume() => Instance != null ? Instance.SoundVolume : 1f;
+
+    public static float GetMusicVolume() => Instance != null ? Instance.MusicVolume : 1f;
+}

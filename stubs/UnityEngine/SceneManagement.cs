@@ -1,0 +1,14 @@
+// Stand-in for the Unity engine (UnityEngine.SceneManagement), written for this project.
+namespace UnityEngine.SceneManagement;
+
+public struct Scene { public string name { get; internal set; } }
+
+public static class SceneManager
+{
+    public static void LoadScene(string sceneName)
+    {
+        Engine.Log("load scene: " + sceneName);
+        Engine._pendingLoad = sceneName;
+    }
+    public static Scene GetActiveScene() => new Scene { name = Engine.ActiveScene };
+}
