@@ -17,7 +17,6 @@ public static class Host
     public static void Start(string saveFolder)
     {
         Engine.Reset();
-        typeof(Statics).TypeInitializer?.Invoke(null, null);
         Messenger.Cleanup();
         Directory.CreateDirectory(saveFolder);
         Application.persistentDataPath = saveFolder;

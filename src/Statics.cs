@@ -14,26 +14,9 @@ public static class Statics
     public static bool RemoveAds;
     public static bool RateUs;
     // One entry a tutorial, 1 once done.
-    public static int[] Tutorials;
+    public static int[] Tutorials = new int[7];
     // One entry a museum, one stage a level file.
-    public static LevelPrefs[] LevelPrefs;
-
-    // Every field is set here, so running the type initializer again starts a fresh game.
-    static Statics()
-    {
-        IsInputLocked = false;
-        IsPaused = false;
-        LevelSelected = 0;
-        StageSelected = 0;
-        IndexMuseumSelected = 0;
-        StartGameCounter = 0;
-        IsUnlockNewMap = 0;
-        IsNextStageClicked = false;
-        RemoveAds = false;
-        RateUs = false;
-        Tutorials = new int[7];
-        LevelPrefs = new[] { NewMuseum(1, 6), NewMuseum(0, 1) };
-    }
+    public static LevelPrefs[] LevelPrefs = { NewMuseum(1, 6), NewMuseum(0, 1) };
 
     private static LevelPrefs NewMuseum(int unlocked, int stageCount)
     {
