@@ -227,6 +227,7 @@ public class GameScreenTests : GameTest
         Assert.Equal(new Vector2Int(3, 6), Pos);
         Assert.Equal(Node(3, 6).CenterPostion, P.transform.position);
         Assert.False(Statics.IsInputLocked);
+        Assert.True(P.IsCurrentState<PlayerRunIdleState>());
         Taps("Up");
         Assert.Equal(new Vector2Int(3, 7), Pos);
     }

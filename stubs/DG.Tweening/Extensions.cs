@@ -8,7 +8,6 @@ namespace DG.Tweening
     public static class TweenSettingsExtensions
     {
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
-        public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
         public static T OnStart<T>(this T t, TweenCallback cb) where T : Tween { t.onStart = cb; return t; }
         public static T OnComplete<T>(this T t, TweenCallback cb) where T : Tween { t.onComplete = cb; return t; }
         public static T From<T>(this T t) where T : Tweener { t.MakeFrom(); return t; }
@@ -33,19 +32,9 @@ namespace DG.Tweening
             return To(t, () => t.position, v => t.position = v, end, d);
         }
 
-        public static Tweener DOLocalMoveY(this Transform t, float y, float d)
-        {
-            return To(t, () => t.localPosition, v => t.localPosition = new Vector3(t.localPosition.x, v.y, t.localPosition.z), new Vector3(0, y, 0), d);
-        }
-
         public static Tweener DOScale(this Transform t, Vector3 end, float d)
         {
             return To(t, () => t.localScale, v => t.localScale = v, end, d);
-        }
-
-        public static Tweener DOScale(this Transform t, float end, float d)
-        {
-            return t.DOScale(new Vector3(end, end, end), d);
         }
 
         public static Tweener DORotate(this Transform t, Vector3 end, float d)

@@ -1,5 +1,5 @@
 // Stand-in for the DOTween tween library (DG.Tweening), written for this project: tweens on a
-// timeline (delay, loops, callbacks) and sequences that drive their nested tweens at their place.
+// timeline (loops, callbacks) and sequences that drive their nested tweens at their place.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -8,7 +8,7 @@ namespace DG.Tweening
 {
     public abstract class Tween
     {
-        internal float delay, duration, pos, at;
+        internal float duration, pos, at;
         internal int loops = 1;
         internal LoopType loopType;
         internal Ease ease = Ease.OutQuad;
@@ -17,7 +17,6 @@ namespace DG.Tweening
 
         internal Tween() { TweenEngine.All.Add(this); }
 
-        public bool IsActive() { return active; }
         public bool IsPlaying() { return active && playing; }
         public void Pause() { playing = false; }
         public void Play() { playing = true; }
@@ -25,13 +24,12 @@ namespace DG.Tweening
         {
             return !includeLoops ? duration : loops < 0 ? float.PositiveInfinity : duration * loops;
         }
-        internal float Full { get { return delay + Duration(); } }
         internal const float Eps = 1e-4f; // frame sums of 1/60 fall just short of round times
 
         public void Kill(bool complete = false)
         {
             if (!active) return;
-            if (complete && loops >= 0) Goto(Full);
+            if (complete && loops >= 0) Goto(Duration());
             Stop();
         }
 
@@ -40,14 +38,14 @@ namespace DG.Tweening
         internal abstract void Startup();
         internal abstract void Render(int loop, float local);
 
-        // Moves to time `to` (delay included): OnStart once past the delay, OnComplete at the end.
+        // Moves to time `to`: OnStart on the first move, OnComplete at the end.
         internal void Goto(float to)
         {
             if (!active) return;
             if (Dead) { Stop(); return; }
             pos = to;
-            float t = Math.Max(to - delay, 0f);
-            if (to - delay < -Eps) return;
+            float t = Math.Max(to, 0f);
+            if (to < -Eps) return;
             if (!started)
             {
                 started = true;
@@ -106,7 +104,6 @@ namespace DG.Tweening
     public sealed class Sequence : Tween
     {
         readonly List<Tween> _items = new List<Tween>();
-        float _last;
 
         internal Sequence() { ease = Ease.Linear; }
 
@@ -115,14 +112,11 @@ namespace DG.Tweening
             t.nested = true;
             t.at = atPosition;
             _items.Insert(_items.FindLastIndex(i => i.at <= atPosition) + 1, t);
-            duration = Math.Max(duration, atPosition + t.Full);
-            _last = atPosition;
+            duration = Math.Max(duration, atPosition + t.Duration());
             return this;
         }
 
         public Sequence Append(Tween t) { return Insert(duration, t); }
-        public Sequence Join(Tween t) { return Insert(_last, t); }
-        public Sequence AppendInterval(float interval) { duration += interval; return this; }
 
         internal override bool Dead { get { return _items.Exists(i => i.active && i.Dead); } }
 

@@ -15,12 +15,6 @@ namespace DG.Tweening
     public static class DOTween
     {
         public static Sequence Sequence() { return new Sequence(); }
-
-        public static void KillAll(bool complete = false)
-        {
-            foreach (Tween t in TweenEngine.All.ToArray())
-                if (!t.nested) t.Kill(complete);
-        }
     }
 
     internal static class TweenEngine

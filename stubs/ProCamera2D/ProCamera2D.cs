@@ -14,8 +14,6 @@ namespace Com.LuisPedroFonseca.ProCamera2D
 
         public static ProCamera2D Instance { get { return FindObjectOfType<ProCamera2D>(); } }
 
-        public float Size { get { return _size; } }
-
         public void Zoom(float amount, float duration = 1f, EaseType easeType = EaseType.EaseInOut)
         {
             _size += amount;

@@ -8,7 +8,6 @@ namespace Spine
     public class Skeleton
     {
         public float ScaleX { get; set; } = 1f;
-        public float ScaleY { get; set; } = 1f;
 
         public void SetToSetupPose() { }
     }
@@ -23,9 +22,6 @@ namespace Spine
 
     public class EventData
     {
-        public EventData(string name) { Name = name; }
-
-        public string Name { get; }
     }
 
     public class TrackEntry

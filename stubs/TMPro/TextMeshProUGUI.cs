@@ -1,5 +1,5 @@
-// Stand-in for TextMesh Pro's UI text component (TMPro), written for this project: text and
-// colour kept as serialized values.
+// Stand-in for TextMesh Pro's UI text component (TMPro), written for this project: text kept as
+// a serialized value.
 using UnityEngine;
 
 namespace TMPro
@@ -7,9 +7,7 @@ namespace TMPro
     public class TextMeshProUGUI : MonoBehaviour
     {
         [SerializeField] private string m_text = "";
-        [SerializeField] private Color m_color = Color.white;
 
         public string text { get { return m_text; } set { m_text = value; } }
-        public Color color { get { return m_color; } set { m_color = value; } }
     }
 }

@@ -25,17 +25,12 @@ public class TextAsset : Object
     public string text { get; }
 }
 
-public class Renderer : Component
-{
-    [SerializeField] bool _enabled = true;
-    public bool enabled { get => _enabled; set => _enabled = value; }
-}
+public class Renderer : Component { }
 
 public class SpriteRenderer : Renderer
 {
     public Sprite sprite;
     public int sortingOrder;
-    public Color color = Color.white;
 }
 
 public class Animator : Behaviour { }
@@ -168,8 +163,6 @@ public static class PlayerPrefs
     public static void SetInt(string key, int value) => Set(key, value);
     public static string GetString(string key, string defaultValue = "") => Data.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
     public static void SetString(string key, string value) => Set(key, value ?? "");
-    public static void DeleteKey(string key) { if (Data.Remove(key)) Write(); }
-    public static void DeleteAll() { Data.Clear(); Write(); }
     public static void Save() { }
 }
 

@@ -30,7 +30,7 @@ public static class Engine
     static PointerEventData _pe;
     internal static string _pendingLoad;
 
-    sealed class Inv { public MonoBehaviour o; public string n; public MethodInfo m; public double t; public int f; public bool done; }
+    sealed class Inv { public MonoBehaviour o; public MethodInfo m; public double t; public int f; public bool done; }
 
     public static string ActiveScene { get; private set; }
 
@@ -393,14 +393,12 @@ public static class Engine
         _cos.RemoveAll(c => c._done);
     }
 
-    internal static void StopCos(MonoBehaviour mb) { foreach (var co in _cos) if (ReferenceEquals(co._o, mb)) co._done = true; }
-
     internal static void AddInvoke(MonoBehaviour mb, string name, float time)
     {
         MethodInfo m = null;
         for (var t = mb.GetType(); m is null && t != null; t = t.BaseType) m = t.GetMethod(name, All, null, Type.EmptyTypes, null);
         if (m is null) { Log("error: no method to Invoke: " + name); return; }
-        _invs.Add(new Inv { o = mb, n = name, m = m, t = Time.Now + time, f = Time._frame + 1 });
+        _invs.Add(new Inv { o = mb, m = m, t = Time.Now + time, f = Time._frame + 1 });
     }
 
     static void RunInvokes()
@@ -418,8 +416,6 @@ public static class Engine
         _invs.RemoveAll(v => v.done);
     }
 
-    internal static void CancelInvokes(MonoBehaviour mb) { foreach (var v in _invs) if (ReferenceEquals(v.o, mb)) v.done = true; }
-    internal static bool IsInvoking(MonoBehaviour mb, string name) => _invs.Exists(v => !v.done && ReferenceEquals(v.o, mb) && v.n == name);
 
     public static GameObject Raycast(Vector2 point)
     {

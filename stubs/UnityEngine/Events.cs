@@ -10,7 +10,6 @@ public delegate void UnityAction<T0>(T0 arg0);
 public abstract class UnityEventBase
 {
     internal List<Delegate> _calls = new();
-    public void RemoveAllListeners() => _calls.Clear();
     protected void Add(Delegate d) { if (d != null) _calls.Add(d); }
     protected void Remove(Delegate d) => _calls.RemoveAll(x => x.Equals(d));
     internal UnityEventBase Copy()

@@ -15,7 +15,6 @@ public class Object
     static bool Dead(Object o) => o is null || o._destroyed;
     public static bool operator ==(Object a, Object b) { bool x = Dead(a), y = Dead(b); return x || y ? x && y : ReferenceEquals(a, b); }
     public static bool operator !=(Object a, Object b) => !(a == b);
-    public static implicit operator bool(Object o) => !Dead(o);
     public override bool Equals(object o) => ReferenceEquals(this, o);
     public override int GetHashCode() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
     public override string ToString() => name + " (" + GetType().Name + ")";
@@ -24,7 +23,6 @@ public class Object
     public static T Instantiate<T>(T original) where T : Object => Engine.Clone(original, null, false, default, default);
     public static T Instantiate<T>(T original, Transform parent) where T : Object => Engine.Clone(original, parent, false, default, default);
     public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Engine.Clone(original, null, true, position, rotation);
-    public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => Engine.Clone(original, parent, true, position, rotation);
     public static void Destroy(Object obj) => Engine.QueueDestroy(obj);
     public static void DontDestroyOnLoad(Object target)
     {
@@ -52,7 +50,6 @@ public class GameObject : Object
     internal bool _active = true, _prefab, _ddol;
     string _tag = "Untagged";
 
-    public GameObject() : this("New Game Object") { }
     public GameObject(string name) : this(name, Type.EmptyTypes) { }
     public GameObject(string name, params Type[] components)
     {
@@ -111,18 +108,6 @@ public class GameObject : Object
         }
         return default;
     }
-    public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-    {
-        var l = new List<T>();
-        Collect(l, includeInactive);
-        return l.ToArray();
-    }
-    void Collect<T>(List<T> l, bool all)
-    {
-        if (!all && !activeInHierarchy) return;
-        foreach (var c in _comps) if (c is T t) l.Add(t);
-        foreach (var ch in _tr._children) ch._go.Collect(l, all);
-    }
 }
 
 public class Component : Object
@@ -133,14 +118,10 @@ public class Component : Object
     public GameObject gameObject => _go;
     public Transform transform => _go._tr;
     public override string name { get => _go.name; set => _go.name = value; }
-    public string tag { get => _go.tag; set => _go.tag = value; }
     public bool CompareTag(string t) => _go.CompareTag(t);
     public T GetComponent<T>() => _go.GetComponent<T>();
-    public Component GetComponent(Type type) => _go.GetComponent(type);
     public T[] GetComponents<T>() => _go.GetComponents<T>();
     public T GetComponentInChildren<T>() => _go.GetComponentInChildren<T>(false);
-    public T GetComponentInChildren<T>(bool includeInactive) => _go.GetComponentInChildren<T>(includeInactive);
-    public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _go.GetComponentsInChildren<T>(includeInactive);
 }
 
 public class Behaviour : Component
@@ -168,9 +149,5 @@ public class Coroutine : YieldInstruction
 public class MonoBehaviour : Behaviour
 {
     public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCo(this, routine);
-    public void StopCoroutine(Coroutine routine) { if (routine is not null) routine._done = true; }
-    public void StopAllCoroutines() => Engine.StopCos(this);
     public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time);
-    public void CancelInvoke() => Engine.CancelInvokes(this);
-    public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
 }

@@ -1,8 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.SceneManagement), written for this project.
 namespace UnityEngine.SceneManagement;
 
-public struct Scene { public string name { get; internal set; } }
-
 public static class SceneManager
 {
     public static void LoadScene(string sceneName)
@@ -10,5 +8,4 @@ public static class SceneManager
         Engine.Log("load scene: " + sceneName);
         Engine._pendingLoad = sceneName;
     }
-    public static Scene GetActiveScene() => new Scene { name = Engine.ActiveScene };
 }

@@ -19,24 +19,9 @@ public class Transform : Component, IEnumerable
         set => _lp = _parent is null ? value : value - _parent.position;
     }
     public Vector3 localScale { get => _ls; set => _ls = value; }
-    public Quaternion localRotation { get => _lr; set => _lr = value; }
     public Quaternion rotation { get => _lr; set => _lr = value; }
-    public Vector3 eulerAngles { get => _lr.eulerAngles; set => _lr = Quaternion.Euler(value); }
     public Transform parent { get => _parent; set => SetParent(value, true); }
-    public void SetParent(Transform p) => SetParent(p, true);
     public void SetParent(Transform p, bool worldPositionStays) => Engine.Reparent(this, p, worldPositionStays);
-    public int childCount => _children.Count;
-    public Transform GetChild(int index) => _children[index];
-    public Transform Find(string n)
-    {
-        Transform t = this;
-        foreach (var part in n.Split('/'))
-        {
-            t = t._children.Find(c => c._go.name == part);
-            if (t is null) return null;
-        }
-        return t;
-    }
     public IEnumerator GetEnumerator() => _children.ToArray().GetEnumerator();
 }
 

@@ -7,7 +7,6 @@ namespace UnityEngine.UI;
 public class Graphic : Behaviour
 {
     public bool raycastTarget = true;
-    public Color color = Color.white;
     public RectTransform rectTransform => transform as RectTransform;
 }
 
