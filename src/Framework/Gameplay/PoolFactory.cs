@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-namespace LanrarixGames.Util
+namespace Framework.Gameplay
 {
     // Hands out pre-made inactive instances of a prefab, else new ones; an instance handed out
     // never returns to the pool.
