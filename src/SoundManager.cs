@@ -1,20 +1,8 @@
-using UnityEngine;
-
 // Plays the clips of Resources/Sounds by name through the scene's SoundManagerComponent;
 // without one it plays nothing.
 public static class SoundManager
 {
-    private static SoundManagerComponent _instance;
-
-    private static SoundManagerComponent Instance
-    {
-        get
-        {
-            if (_instance == null)
-                _instance = Object.FindObjectOfType<SoundManagerComponent>();
-            return _instance;
-        }
-    }
+    private static SoundManagerComponent Instance => SoundManagerComponent.Instance;
 
     public static void PlaySound(string name) => Instance?.PlaySound(name);
 

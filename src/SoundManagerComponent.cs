@@ -1,9 +1,10 @@
 using System.Collections;
 using System.Globalization;
+using LanrarixGames.Util;
 using UnityEngine;
 
 // The scene's audio: one source for sounds, one for music; volumes kept in PlayerPrefs.
-public class SoundManagerComponent : MonoBehaviour
+public class SoundManagerComponent : SingletonMonoBehaviour<SoundManagerComponent>
 {
     private AudioSource _sound;
     private AudioSource _music;
@@ -11,8 +12,9 @@ public class SoundManagerComponent : MonoBehaviour
     public float SoundVolume => _sound.volume;
     public float MusicVolume => _music.volume;
 
-    private void Awake()
+    protected override void Awake()
     {
+        base.Awake();
         _sound = gameObject.AddComponent<AudioSource>();
         _music = gameObject.AddComponent<AudioSource>();
         _music.loop = true;
