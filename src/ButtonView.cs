@@ -45,6 +45,12 @@ public class ButtonView : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
         {
             Up();
         }
+        else if(isDown)
+        {
+            // Made non-interactable while held: end the press, with no click.
+            isDown = false;
+            _updateScaleTransition();
+        }
     }
 
     public void Down()
@@ -94,8 +100,8 @@ public class ButtonView : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
             value = 1f;
             _transitionFinished = true;
         }
-        transform.localScale = Vector2.Lerp(new Vector2(_fromScale, _fromScale),
-            new Vector2(_toScale, _toScale), value);
+        float scale = Mathf.Lerp(_fromScale, _toScale, value);
+        transform.localScale = new Vector3(scale, scale, 1f);
     }
 
     #region Zoom Scale

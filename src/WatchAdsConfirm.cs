@@ -54,6 +54,7 @@ public class WatchAdsConfirm : MonoBehaviour {
             mIsActive = true;
             mask.SetActive(true);
             root.SetActive(true);
+            tmpNotify.text = "watch a short video ads to receive 5 moves";
             btnWatch.gameObject.SetActive(true);
             gm.GamePause();
 

@@ -103,6 +103,7 @@ public class WinManager : MonoBehaviour
             sequence.Append(bgRectTrans.DORotate(new Vector3(0f, 0f, 0f), 0.05f).SetEase(Ease.Linear).OnComplete(() =>
             {
                 var duration = gm.CountdownDuration - (int)gm.CountdownTimer.GetTimeRemaining();
+                int bestStar = Statics.LevelPrefs[Statics.LevelSelected].stages[Statics.StageSelected].star;
 
                 if (!gm.IsUndoUsed)
                 {
@@ -140,6 +141,10 @@ public class WinManager : MonoBehaviour
                         StartCoroutine(DisplayStars(1));
                     }
                 }
+
+                // A slower replay, or one with undo, keeps the best result.
+                Statics.LevelPrefs[Statics.LevelSelected].stages[Statics.StageSelected].star =
+                    Mathf.Max(bestStar, Statics.LevelPrefs[Statics.LevelSelected].stages[Statics.StageSelected].star);
             }));
 
             sequence.OnComplete(() =>
@@ -148,10 +153,14 @@ public class WinManager : MonoBehaviour
 
                 if (stageSelected >= Statics.LevelPrefs[Statics.LevelSelected].stages.Length)
                 {
-                    Statics.LevelPrefs[Statics.LevelSelected + 1].unlocked = 1;
-                    Statics.LevelPrefs[Statics.LevelSelected + 1].stages[0].unlocked = 1;
+                    // The last museum has no next one to unlock.
+                    if (Statics.LevelSelected + 1 < Statics.LevelPrefs.Length)
+                    {
+                        Statics.LevelPrefs[Statics.LevelSelected + 1].unlocked = 1;
+                        Statics.LevelPrefs[Statics.LevelSelected + 1].stages[0].unlocked = 1;
 
-                    Statics.IsUnlockNewMap = Statics.LevelSelected + 1;
+                        Statics.IsUnlockNewMap = Statics.LevelSelected + 1;
+                    }
                 }
                 else
                 {

@@ -168,6 +168,9 @@ public class GameScreenTests : GameTest
         Assert.Equal(Node(3, 1).CenterPostion, P.transform.position);
         Locked("Redo", true);
         Locked("Undo", false);
+        Drop("Left");
+        Taps("Undo");
+        Assert.Equal(P.DefaultOffsetY, P.Animator.transform.localPosition.y, 4);
     }
 
     [Fact]

@@ -218,10 +218,19 @@ public class PanelTests : GameTest
             (119.5f, false, 1), (180.5f, true, 2), (179.5f, true, 1) })
         {
             Host.Start(SaveFolder);
+            Statics.LevelPrefs[0].stages[0].star = 0;
             WinStage1(left, undo);
             Assert.Equal((left, undo, stars), (left, undo, Statics.LevelPrefs[0].stages[0].star));
             Assert.Equal(stars, Stars());
         }
+        // A slower replay shows its own stars and keeps the best.
+        Host.Start(SaveFolder);
+        WinStage1(180.5f);
+        Host.Start(SaveFolder);
+        WinStage1(119.5f);
+        Assert.Equal(1, Stars());
+        Host.Start(SaveFolder);
+        Assert.Equal("1-1 ***", Text("Stage1-1"));
     }
 
     [Fact]
@@ -233,5 +242,12 @@ public class PanelTests : GameTest
         Assert.Equal("2-1 -", Text("Stage2-1"));
         Taps("Stage2-1");
         Assert.Equal(("scene_game", 1, 0), (Engine.ActiveScene, Statics.LevelSelected, Statics.StageSelected));
+        // The last stage of the last museum: its stars are still saved.
+        Host.Wait(1);
+        Taps("Up", "Up");
+        Host.Wait(3);
+        Assert.DoesNotContain(Engine.TakeLog(), l => l.StartsWith("error:"));
+        Host.Start(SaveFolder);
+        Assert.Equal("2-1 ***", Text("Stage2-1"));
     }
 }

@@ -52,7 +52,8 @@ namespace Framework.Gameplay
                 _controlObject.PickButton.gameObject.SetActive(false);
                 _controlObject.gameObject.SetActive(false);
                 _node.RemoveObject(_controlObject);
-                // Runs after RemoveObject, so the player rests on the controls still on the tile.
+                // Runs after RemoveObject, so the player rests on the controls still on the tile, or
+                // on the ground when none is left.
                 FixPosition();
             }
         }
@@ -74,12 +75,12 @@ namespace Framework.Gameplay
 
                 PlayerObject playerObject = _node.FirstObjectOfType<PlayerObject>();
                 
-                // raise the player above the stacked controls
+                // raise the player above the stacked controls, or put it back on the ground
                 if (playerObject != null)
                 {
-                    playerObject.Animator.transform.localPosition = new Vector3(0,
+                    playerObject.Animator.transform.localPosition = new Vector3(0, dropControlObjectCount > 0 ?
                         _controlObject.Renderer.transform.localPosition.y + 
-                            playerObject.DropAndPickOffsetY, 0);
+                            playerObject.DropAndPickOffsetY : playerObject.DefaultOffsetY, 0);
                 }
             }
         }
