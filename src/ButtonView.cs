@@ -127,8 +127,7 @@ public class ButtonView : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 
     private void _zoomBack()
     {
-        Transform ttrans = transform;
-        _fromScale = ttrans.localScale.x;
+        _fromScale = transform.localScale.x;
         _toScale = _originalScale;
         _time = 0f;
         _transitionFinished = false;

@@ -86,7 +86,7 @@ public class PauseManager : MonoBehaviour
             soundIcon.sprite = soundMuteSprite;
         }
 
-        smc.ChangeSoundVolume((float)Math.Round((double)value, 2));
+        smc.ChangeSoundVolume((float)Math.Round(value, 2));
     }
 
     private void OnMusicValueChanged(float value)
@@ -100,7 +100,7 @@ public class PauseManager : MonoBehaviour
             musicIcon.sprite = musicMuteSprite;
         }
 
-        smc.ChangeMusicVolume((float)Math.Round((double)value, 2));
+        smc.ChangeMusicVolume((float)Math.Round(value, 2));
     }
 
     private void OnPauseGame()

@@ -339,7 +339,7 @@ namespace Framework.Gameplay {
                         // it is also a PortalObject.
                         if (source is IRequireButton)
                         {
-                            IRequireButton requireButton = (source) as IRequireButton;
+                            IRequireButton requireButton = source as IRequireButton;
 
                             foreach (XmlNode link in node.ChildNodes)
                             {
@@ -353,7 +353,7 @@ namespace Framework.Gameplay {
                         }
                         else if (source is PortalObject)
                         {
-                            PortalObject portal = (source) as PortalObject;
+                            PortalObject portal = source as PortalObject;
                             foreach (XmlNode link in node.ChildNodes)
                             {
                                 if (link.Name == "Link")

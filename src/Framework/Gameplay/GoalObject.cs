@@ -12,25 +12,25 @@ namespace Framework.Gameplay
     {
         [SerializeField] private List<ButtonObject> _requiredButtons;
 
-        public System.Collections.Generic.List<ButtonObject> RequiredButtons
+        public List<ButtonObject> RequiredButtons
         {
             get
             {
-                return this._requiredButtons;
+                return _requiredButtons;
             }
         }
 
         private void OnEnable()
         {
-            LanrarixGames.EventSystem.Messenger.AddListener<ButtonObject, bool>("ToggleBut", new Callback<ButtonObject, bool>(this.OnToggleButton));
+            Messenger.AddListener<ButtonObject, bool>("ToggleBut", OnToggleButton);
         }
 
         protected override void OnDisable()
         {
             base.OnDisable();
-            if (LanrarixGames.EventSystem.Messenger.HasEvent("ToggleBut"))
+            if (Messenger.HasEvent("ToggleBut"))
             {
-                LanrarixGames.EventSystem.Messenger.RemoveListener<ButtonObject, bool>("ToggleBut", new Callback<ButtonObject, bool>(this.OnToggleButton));
+                Messenger.RemoveListener<ButtonObject, bool>("ToggleBut", OnToggleButton);
             }
         }
 

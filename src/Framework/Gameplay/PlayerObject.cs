@@ -41,11 +41,11 @@ namespace Framework.Gameplay
         {
             get
             {
-                return this._prevNode;
+                return _prevNode;
             }
             set
             {
-                this._prevNode = value;
+                _prevNode = value;
             }
         }
 
