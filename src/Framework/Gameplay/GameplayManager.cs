@@ -378,14 +378,14 @@ namespace Framework.Gameplay {
 
             foreach (var source in sources)
             {
-                // Add number of walls on right side.
-                var right = _boardMaker.GetNode(source.NodeTransform.CurrentX - 1, source.NodeTransform.CurrentY);
-                if (right != null && right.FirstObjectOfType<WallObject>() != null)
+                // Add number of walls on left side.
+                var left = _boardMaker.GetNode(source.NodeTransform.CurrentX - 1, source.NodeTransform.CurrentY);
+                if (left != null && left.FirstObjectOfType<WallObject>() != null)
                     cost++;
 
-                // Add number of walls on left side.
-                var left = _boardMaker.GetNode(source.NodeTransform.CurrentX + 1, source.NodeTransform.CurrentY);
-                if (left != null && left.FirstObjectOfType<WallObject>() != null)
+                // Add number of walls on right side.
+                var right = _boardMaker.GetNode(source.NodeTransform.CurrentX + 1, source.NodeTransform.CurrentY);
+                if (right != null && right.FirstObjectOfType<WallObject>() != null)
                     cost++;
             }
 

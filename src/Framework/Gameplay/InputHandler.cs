@@ -54,7 +54,7 @@ namespace Framework.Gameplay
         /// </summary>
         public const int MAX_UNDO_STEPS = 1000;
         private List<InputCommand> _undoList;
-        private Stack<InputCommand> _redoQueue;
+        private Stack<InputCommand> _redoStack;
 
         private IEnumerable<InputCommand> _commands;
 
@@ -83,7 +83,7 @@ namespace Framework.Gameplay
             _board = board;
             _actor = actor;
             _undoList = new List<InputCommand>(MAX_UNDO_STEPS);
-            _redoQueue = new Stack<InputCommand>(MAX_UNDO_STEPS);
+            _redoStack = new Stack<InputCommand>(MAX_UNDO_STEPS);
             _dropControlUp = InitializeDropControl(_moveUp, _moveUpPick, _upDropSprite);
             _dropControlDown = InitializeDropControl(_moveDown, _moveDownPick, _downDropSprite);
             _dropControlLeft = InitializeDropControl(_moveLeft, _moveLeftPick, _leftDropSprite);
@@ -187,7 +187,7 @@ namespace Framework.Gameplay
         /// </summary>
         private void ExecuteCommand(InputCommand command)
         {
-            _redoQueue.Clear();
+            _redoStack.Clear();
             command.Execute(_actor);
             if (_undoList.Count >= MAX_UNDO_STEPS)
             {
@@ -200,7 +200,7 @@ namespace Framework.Gameplay
         public void ClearUndoHistory()
         {
             _undoList.Clear();
-            _redoQueue.Clear();
+            _redoStack.Clear();
         }
 
         public void ResetDropControl()
@@ -440,7 +440,7 @@ namespace Framework.Gameplay
                 // entry.
                 _undoList.Remove(command);
                 command.Undo(_actor);
-                _redoQueue.Push(command);
+                _redoStack.Push(command);
                 GameplayManager.Instance.NumMoves--;
                 // Once set, this flag stays true. It is never reset in this class.
                 GameplayManager.Instance.IsUndoUsed = true;
@@ -455,11 +455,11 @@ namespace Framework.Gameplay
         private void Redo()
         {
             if (Statics.IsInputLocked) return;
-            if (_redoQueue.Count > 0)
+            if (_redoStack.Count > 0)
             {
                 SoundManager.PlaySound("button_click_01");
 
-                var command = _redoQueue.Pop();
+                var command = _redoStack.Pop();
                 command.Execute(_actor);
                 if (_undoList.Count >= MAX_UNDO_STEPS)
                 {
@@ -519,7 +519,7 @@ namespace Framework.Gameplay
                 _undo.targetGraphic.raycastTarget = false;
             }
 
-            if (_redoQueue.Count > 0)
+            if (_redoStack.Count > 0)
             {
                 _redo.GetComponent<Image>().sprite = _redoNormalSprite;
                 _redo.targetGraphic.raycastTarget = true;
