@@ -36,7 +36,7 @@ public class LevelScreenAndFrameworkTests : GameTest
     static void Unlock(int stage) => Statics.LevelPrefs[0].stages[stage - 1].unlocked = 1;
 
     [Fact]
-    public void Job01_OpenTheGame()
+    public void OpenTheGame()
     {
         Assert.True(PlayerPrefs.HasKey("FirstGame") && PlayerPrefs.HasKey("LevelPrefs"));
         Assert.Equal("1-1 -", Label("Stage1-1"));
@@ -59,7 +59,7 @@ public class LevelScreenAndFrameworkTests : GameTest
     }
 
     [Fact]
-    public void Job02_SettingsPanel()
+    public void SettingsPanel()
     {
         var anim = Find<DOTweenAnimation>("Settings");
         Assert.True(Host.Tap("Settings"));
@@ -92,7 +92,7 @@ public class LevelScreenAndFrameworkTests : GameTest
     }
 
     [Fact]
-    public void Job03_ButtonViewPress()
+    public void ButtonViewPress()
     {
         Host.Tap("Settings");
         var view = Find<ButtonView>("Sound");
@@ -122,7 +122,7 @@ public class LevelScreenAndFrameworkTests : GameTest
     }
 
     [Fact]
-    public void Job19_BoardQueries()
+    public void BoardQueries()
     {
         StartStage(1);
         var bm = GameplayManager.Instance.BoardMaker;
@@ -143,7 +143,7 @@ public class LevelScreenAndFrameworkTests : GameTest
     }
 
     [Fact]
-    public void Job20_ButtonLinkWallRendererStepMovesPrefabs()
+    public void ButtonLinkWallRendererStepMovesPrefabs()
     {
         Unlock(2);
         StartStage(2);
@@ -175,7 +175,7 @@ public class LevelScreenAndFrameworkTests : GameTest
     }
 
     [Fact]
-    public void Job21_JavaInterfaceProxy()
+    public void JavaInterfaceProxy()
     {
         Assert.Equal("com.example.OnDoneListener", new TestProxy().javaInterface);
     }
